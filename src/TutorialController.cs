@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TutorialController : MonoBehaviour
+{
+	public static int PhaseIndex;
+}
