@@ -856,7 +856,7 @@ public class GlobalEvents : MonoBehaviour {
 		Instance._HeadScore.updateHeadText();
 		Instance._HeadScore.transform.parent.animation.Play();
 		if(AllHead > 20)
-			if(ball.Equals("teddy"))
+			if(currentBall.Equals("teddy"))
 				Achievements.setAchiveDoneAndSave("Dances with Bears",true);
 		if(AllHead > 200)
 			Achievements.setAchiveDoneAndSave("The Headbanger!",true);
