@@ -2,6 +2,7 @@
 // blank placeholders named after their field), runs frames of 0.02 s, and turns the lines of standard input into
 // a player's input and the calls that the game's other scripts make. After each line it prints the game's state.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -66,12 +67,14 @@ public class Program
 			_backgrounds[i] = new GameObject("BKGofDay" + i);
 			_ambient[i] = Clip("AudioOfDay" + i);
 		}
+		GameObject _popup = new GameObject("popup");
+		Make("achive", 0f, 0f, _popup).AddComponent<TextMesh>();
+		GameObject _whistle = new GameObject("Whistle");
+		_whistle.AddComponent<AudioSource>().clip = Clip("Whistle");
 		Resources.assets["Coin"] = new GameObject("Coin");
-		Resources.assets["popup"] = new GameObject("popup");
-		Make("achive", 0f, 0f, (GameObject)Resources.assets["popup"]).AddComponent<TextMesh>();
+		Resources.assets["popup"] = _popup;
 		Resources.assets["popupFarsi"] = new GameObject("popupFarsi");
-		Resources.assets["Assets/Sounds/Whistle.prefab"] = new GameObject("Whistle");
-		((GameObject)Resources.assets["Assets/Sounds/Whistle.prefab"]).AddComponent<AudioSource>().clip = Clip("Whistle");
+		Resources.assets["Assets/Sounds/Whistle.prefab"] = _whistle;
 
 		Application.LoadLevel(_level);
 		if(_level == "MainMenu")
@@ -90,7 +93,7 @@ public class Program
 		game.FirstHead = Clip("FirstHead");
 		game.StarActSFX = Clip("StarActSFX");
 		game.CoinSFX = Clip("CoinSFX");
-		game.ngs = new System.Collections.Generic.List<int>();
+		game.ngs = new List<int>();
 
 		neighbours = new GameObject[4];
 		GameObject[] _actions = new GameObject[4];
