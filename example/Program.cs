@@ -11,7 +11,7 @@ public class Program
 {
 	public static GlobalEvents game;
 	public static string[] directions = { "up", "left", "down", "right" };
-	private static GameObject[] neighbours;
+	public static GameObject[] neighbours;
 	private static GameObject endScreen;
 	private static GameObject[] stats;
 	private static int seen;

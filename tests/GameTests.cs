@@ -34,11 +34,6 @@ public class GameTests
 		return _how + " " + Program.directions[(GlobalEvents.actionList[0].actionIndex - 1 + _shift) % 4];
 	}
 
-	private GameObject Neighbour(int _index)
-	{
-		return new GameObject[] { Program.game._girl, Program.game._oldman, Program.game._oldwoman, Program.game._drunky }[_index - 1];
-	}
-
 	private int Anim(GameObject _go, string _name)
 	{
 		return _go.GetComponent<Animator>().GetInteger(_name);
@@ -89,7 +84,7 @@ public class GameTests
 		Start("Level01-Sprite");
 		Run("bar", "wait 2.1");
 		ActionAndNG _request = GlobalEvents.actionList[0];
-		GameObject _neighbour = Neighbour(_request.NGIndex);
+		GameObject _neighbour = Program.neighbours[_request.NGIndex - 1];
 		Assert.Equal(new int[] { _request.NGIndex }, Program.game.ngs);
 		Assert.Equal(1, Anim(_neighbour, "AnimIndex"));
 		Assert.Single(new GameObject[] { Program.game._upAction, Program.game._leftAction, Program.game._downAction, Program.game._rightAction }, _a => _a.activeSelf);
@@ -107,7 +102,7 @@ public class GameTests
 	{
 		Start("Level01-Sprite", "DoSound=1");
 		Run("bar", "wait 2.1");
-		GameObject _neighbour = Neighbour(GlobalEvents.actionList[0].NGIndex);
+		GameObject _neighbour = Program.neighbours[GlobalEvents.actionList[0].NGIndex - 1];
 		Run(Answer("swipe", 0));
 		Assert.Equal(2, GlobalEvents.multiply);
 		Assert.Equal("x2", Text(GameObject.Find("multiplyText")));
@@ -144,7 +139,7 @@ public class GameTests
 	{
 		Start("Level01-Sprite");
 		Run("bar", "wait 2.1");
-		GameObject _neighbour = Neighbour(GlobalEvents.actionList[0].NGIndex);
+		GameObject _neighbour = Program.neighbours[GlobalEvents.actionList[0].NGIndex - 1];
 		GlobalEvents.multiply = 3;
 		Run(Answer("swipe", 1));
 		Assert.Equal(1, GlobalEvents.multiply);
