@@ -142,7 +142,7 @@ public class Program
 		game.StatStar = Text("StatStar", "Stars", "ستاره", endScreen);
 		game.StatHead = Text("StatHead", "Heads", "ضربه", endScreen);
 		game.StatHighHead = Text("StatHighHead", "Best heads", "بهترین ضربه", endScreen);
-		stats = new GameObject[] { Text("TotalGame", "Games", "بازی", null), Text("HighHead", "Best heads", "بهترین ضربه", null), Text("HighStar", "Stars of all games", "همه ستاره ها", null), Text("TotalHead", "Heads of all games", "همه ضربه ها", null), Text("TotalStar", "Stars given", "ستاره ها", null) };
+		stats = new GameObject[] { Text("TotalGame", "Games", "بازی", null), Text("HighHead", "Best heads", "بهترین ضربه", null), Text("HighStar", "Best stars", "بهترین ستاره", null), Text("TotalHead", "Heads of all games", "همه ضربه ها", null), Text("TotalStar", "Stars given", "ستاره ها", null) };
 
 		seen = Application.scene.Count;
 		Application.RunFrame(0.02f);

@@ -230,7 +230,7 @@ public class GlobalEvents : MonoBehaviour {
 			Invoke("ShootUp", 4.48f);
 			resetGame();
 			updateAttribute();
-			Invoke("addScore", 3f);
+			InvokeRepeating("addScore", 3f, 1f);
 			LoadData();
 			Invoke("addMaxNG",30f);
 			Invoke("addMaxRequest",30f);
@@ -708,7 +708,8 @@ public class GlobalEvents : MonoBehaviour {
 		setTimeScale(0f);
 		_ui.SetActive(true);
 		ballState = "loose";
-		highStar += AllStar;
+		if(AllStar > highStar)
+			highStar = AllStar;
 		if(score > highScore)
 			highScore = score;
 		if(AllHead > highHead)
@@ -1202,7 +1203,7 @@ public class GlobalEvents : MonoBehaviour {
 			if(maxRequestforCombo>=4)
 			{
 				int _acrobat = UnityEngine.Random.Range (0,acrobats.Count);
-				setAcrobat("Special0" + acrobats[_acrobat]);
+				setAcrobat("special0" + acrobats[_acrobat]);
 				Invoke("Cheer02NGs",4f);
 				setPlayerNextState("Head");
 				Invoke("AddCoinFromNGs", 3f);

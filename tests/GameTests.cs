@@ -132,6 +132,13 @@ public class GameTests
 		Assert.True(GlobalEvents.actionList[0].actionGo.activeSelf);
 		Run("next Head", Answer("touch", 0));
 		Assert.Equal(2, GlobalEvents.multiply);
+		Start("Level01-Sprite");
+		Program.game.maxRequestforCombo = 4;
+		Run("bar", "wait 2.1");
+		for(int i = 0; i < 4; i++)
+			Run("next Head", Answer("touch", 0), "wait 1.2");
+		Run("anim " + GlobalEvents.getAcrobat());
+		Assert.InRange(Anim(Program.game._player, "AcrobatIndex"), 1, 4);
 	}
 
 	[Fact]

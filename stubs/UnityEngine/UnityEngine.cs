@@ -193,6 +193,21 @@ namespace UnityEngine
 			Application.pending.Add((Application.now + _time, this, _method, null));
 		}
 
+		public void InvokeRepeating(string _method, float _time, float _repeatRate)
+		{
+			StartCoroutine(Repeat(_method, _time, _repeatRate));
+		}
+
+		private IEnumerator Repeat(string _method, float _time, float _repeatRate)
+		{
+			yield return new WaitForSeconds(_time);
+			while(true)
+			{
+				Call(_method);
+				yield return new WaitForSeconds(_repeatRate);
+			}
+		}
+
 		public void CancelInvoke(string _method)
 		{
 			Application.pending.RemoveAll(_p => _p.owner == this && _p.method == _method);
