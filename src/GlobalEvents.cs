@@ -492,13 +492,7 @@ public class GlobalEvents : MonoBehaviour {
 
 	public static GameObject getInstanceByName(string _name)
 	{
-		GameObject instance = GameObject.Find(_name);
-		if(instance != null)
-		{
-			return instance;
-		}
-		else
-			return null;
+		return GameObject.Find(_name);
 	}
 
 	public static GameObject getInstanceByTag(string _tag)
@@ -841,7 +835,7 @@ public class GlobalEvents : MonoBehaviour {
 
 	public static void Shoot(Vector2 _vel)
 	{
-		GlobalEvents.ball.rigidbody2D.AddForce(new Vector2(_vel.x , _vel.y));
+		GlobalEvents.ball.rigidbody2D.AddForce(_vel);
 		playOnShotOuter(Instance.bc.balls[Instance.bc.BallIndex].sfx[UnityEngine.Random.Range(0,Instance.bc.balls[Instance.bc.BallIndex].sfx.Length)]);
 	}
 
