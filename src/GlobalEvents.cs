@@ -681,7 +681,7 @@ public class GlobalEvents : MonoBehaviour {
 		print("POPUP " + PopupGo.Count);
 		for(int i =0;i<Achievements.popups.Count;i++)
 		{
-			if((int)MultiLanguageCtrl.Language==0)
+			if(MultiLanguageCtrl.Language == MultiLanguageCtrl.Languages.English)
 			{
 				GameObject _popup = (GameObject)Instantiate(Resources.Load("popup"), new Vector3(0f,0f,.1f*(i+1)), Quaternion.identity);
 				_popup.transform.FindChild("achive").GetComponent<TextMesh>().text = Achievements.popups[i];
@@ -965,9 +965,9 @@ public class GlobalEvents : MonoBehaviour {
 		_action.SetActive(true);
 		_action.transform.position = _ng.GetComponent<NGController>().extraPointGO.position;
 		if(actionList[_actionIndex].NGIndex > 2)
-			_action.transform.FindChild("TalkBox").transform.localScale = new Vector3(-0.25f,0.25f,0.25f);
+			_action.transform.FindChild("TalkBox").localScale = new Vector3(-0.25f,0.25f,0.25f);
 		else
-			_action.transform.FindChild("TalkBox").transform.localScale = new Vector3(0.25f,0.25f,0.25f);
+			_action.transform.FindChild("TalkBox").localScale = new Vector3(0.25f,0.25f,0.25f);
 		CancelInvoke("UnSayAction");
 		Invoke("UnSayAction", 3f);
 	}
