@@ -765,9 +765,9 @@ public class GlobalEvents : MonoBehaviour {
 		_box.size = new Vector2(_box.size.x,  _s.y);
 	}
 
-	public static void ObjectDoAnimate(GameObject _name, string _animate)
+	public static void ObjectDoAnimate(GameObject _object, string _animate)
 	{
-		if(_name.transform.parent != null)
+		if(_object.transform.parent != null)
 		{
 
 		}
