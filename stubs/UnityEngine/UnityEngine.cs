@@ -190,22 +190,13 @@ namespace UnityEngine
 
 		public void Invoke(string _method, float _time)
 		{
-			Application.pending.Add((Application.now + _time, this, _method, null));
+			InvokeRepeating(_method, _time, 0f);
 		}
 
+		// A repeat rate of 0 calls the method once.
 		public void InvokeRepeating(string _method, float _time, float _repeatRate)
 		{
-			StartCoroutine(Repeat(_method, _time, _repeatRate));
-		}
-
-		private IEnumerator Repeat(string _method, float _time, float _repeatRate)
-		{
-			yield return new WaitForSeconds(_time);
-			while(true)
-			{
-				Call(_method);
-				yield return new WaitForSeconds(_repeatRate);
-			}
+			Application.pending.Add((Application.now + _time, this, _method, null, _repeatRate));
 		}
 
 		public void CancelInvoke(string _method)
@@ -216,7 +207,7 @@ namespace UnityEngine
 		public void StartCoroutine(IEnumerator _routine)
 		{
 			if(_routine.MoveNext())
-				Application.pending.Add((Application.now + ((_routine.Current as WaitForSeconds)?.seconds ?? 0f), this, null, _routine));
+				Application.pending.Add((Application.now + ((_routine.Current as WaitForSeconds)?.seconds ?? 0f), this, null, _routine, 0f));
 		}
 
 		public static void print(object _message)
@@ -534,7 +525,7 @@ namespace UnityEngine
 	{
 		public static string loadedLevelName;
 		public static List<GameObject> scene = new List<GameObject>();
-		internal static List<(double time, MonoBehaviour owner, string method, IEnumerator routine)> pending = new List<(double, MonoBehaviour, string, IEnumerator)>();
+		internal static List<(double time, MonoBehaviour owner, string method, IEnumerator routine, float repeatRate)> pending = new List<(double, MonoBehaviour, string, IEnumerator, float)>();
 		internal static double now;
 		private static double fixedTime;
 
@@ -565,7 +556,11 @@ namespace UnityEngine
 				var _due = pending.OrderBy(_p => _p.time).First();
 				pending.Remove(_due);
 				if(_due.routine == null)
+				{
+					if(_due.repeatRate > 0f)
+						_due.owner.InvokeRepeating(_due.method, _due.repeatRate, _due.repeatRate);
 					_due.owner.Call(_due.method);
+				}
 				else
 					_due.owner.StartCoroutine(_due.routine);
 			}
